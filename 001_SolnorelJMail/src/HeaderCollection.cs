@@ -45,14 +45,12 @@ namespace Solnorel.JMail {
 		/// </summary>
 		public Address Replyto {
 			get {
-				// The getter looks under "Replyto" while the setter stores under "Reply-To", so
-				// these are two separate keys in the table.
-				object value = InternalGetHeaderValue("Replyto");
+				object value = InternalGetHeaderValue("Reply-To");
 				// Make a new one that we'll keep/update with subsequents calls.
 				if (value == null) {
 					// The new blank Address is stored, so changes made to the returned object
 					// remain in the collection.
-					value = InternalSet("Replyto", new Address()).Value;
+					value = InternalSet("Reply-To", new Address()).Value;
 				}
 				return (Address)value;
 			}

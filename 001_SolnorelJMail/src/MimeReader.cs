@@ -175,9 +175,8 @@ namespace Solnorel.JMail {
 				// Check for multi-line header
 				if (line.StartsWith(" ") || line.StartsWith("\t")) {
 					if (lastHeader != null) {
-						// A folded line is added to the previous value with its leading white
-						// space removed and no space put in its place.
-						lastHeader[1] += line.TrimStart();
+						// Unfolding removes only the line break; the leading white space stays.
+						lastHeader[1] += line;
 					}
 				} else {
 					string[] parts = line.Split(new char[] { ':' }, 2);
