@@ -78,6 +78,7 @@ namespace Solnorel.JMail {
 				return m_email;
 			}
 			if (encodeHeader != null && !TransferEncoding.IsPlainAscii(m_fullName, false)) {
+				// The first word leaves room for a header name such as "Reply-To: ".
 				return encodeHeader(m_fullName, 70) + " <" + m_email + ">";
 			}
 			return "\"" + m_fullName + "\" <" + m_email + ">";
