@@ -60,6 +60,14 @@ public class MessageTests {
 		Assert.Equal("logo@example.com", read.Attachments[1].ContentID);
 		Assert.Equal(DispositionType.Inline, read.Attachments[1].ContentDisposition.DispositionType);
 		Assert.Equal(image, Saved(read.Attachments[1]));
+
+		Attachment copy = (Attachment)read.Attachments[0].Clone();
+		copy.FileName = "copy.txt";
+		copy.ContentDisposition.DispositionType = DispositionType.Inline;
+		copy.ContentType.Charset = Encoding.UTF8;
+		Assert.Equal(Path.GetFileName(path), read.Attachments[0].FileName);
+		Assert.Equal(DispositionType.Attachment, read.Attachments[0].ContentDisposition.DispositionType);
+		Assert.Equal("us-ascii", read.Attachments[0].ContentType.Charset.WebName);
 	}
 
 	[Fact]

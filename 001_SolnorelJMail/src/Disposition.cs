@@ -35,6 +35,15 @@ namespace Solnorel.JMail {
 		}
 
 		/// <summary>
+		/// Creates a copy of this disposition that belongs to the given headers.
+		/// </summary>
+		internal Disposition Clone(HeaderCollection headers) {
+			Disposition result = (Disposition)MemberwiseClone();
+			result.m_headers = headers;
+			return result;
+		}
+
+		/// <summary>
 		/// Parses a Content-Disposition header value: attachment; filename="a.txt"; size=12
 		/// </summary>
 		/// <param name="headers">The headers the disposition belongs to.</param>

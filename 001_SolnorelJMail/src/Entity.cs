@@ -27,14 +27,19 @@ namespace Solnorel.JMail {
 		/// <returns>The copied Entity.</returns>
 		public object Clone() {
 			Entity current = new Entity();
-			// Only the byte array is copied; header values are shared with the original because
-			// the same objects are passed to InternalSet.
 			current.m_body = (m_body != null) ? (byte[])m_body.Clone() : null;
 			foreach (Entity childEntity in m_bodyParts) {
 				current.m_bodyParts.Add((Entity)childEntity.Clone());
 			}
 			foreach (Header header in m_headers) {
-				current.m_headers.InternalSet(header.Name, header.Value);
+				// Header values are copied too, and a Disposition is bound to the copy's headers.
+				object value = header.Value;
+				if (value is Disposition) {
+					value = ((Disposition)value).Clone(current.m_headers);
+				} else if (value is ICloneable) {
+					value = ((ICloneable)value).Clone();
+				}
+				current.m_headers.InternalSet(header.Name, value);
 			}
 			return current;
 		}

@@ -7,7 +7,7 @@ namespace Solnorel.JMail {
 	/// MediaType is the value of a Content-Type header: the type/subtype name with
 	/// its charset and boundary parameters.
 	/// </summary>
-	public class MediaType {
+	public class MediaType : ICloneable {
 		/// <summary>
 		/// The "type/subtype" name, in lower case.
 		/// </summary>
@@ -33,6 +33,13 @@ namespace Solnorel.JMail {
 		/// </summary>
 		private MediaType(string name) {
 			m_name = name.Trim().ToLower();
+		}
+
+		/// <summary>
+		/// Creates a copy of this media type.
+		/// </summary>
+		public object Clone() {
+			return MemberwiseClone();
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Solnorel.JMail {
 	/// Rfc822Date is the value of a Date header, written and parsed in the form of
 	/// RFC 822 and RFC 2822: Sun, 13 Dec 2026 16:02:19 +0100
 	/// </summary>
-	public class Rfc822Date {
+	public class Rfc822Date : ICloneable {
 		/// <summary>
 		/// The month names in the order of their numbers.
 		/// </summary>
@@ -21,6 +21,13 @@ namespace Solnorel.JMail {
 		/// </summary>
 		public Rfc822Date(DateTime date) {
 			m_date = date;
+		}
+
+		/// <summary>
+		/// Creates a copy of this date.
+		/// </summary>
+		public object Clone() {
+			return MemberwiseClone();
 		}
 
 		/// <summary>
