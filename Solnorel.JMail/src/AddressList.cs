@@ -139,13 +139,13 @@ namespace Solnorel.JMail {
 		/// <returns>The full string representation of this AddressList.</returns>
 		public string ToString(EncodeHeader encodeHeader) {
 			StringBuilder builder = new StringBuilder();
-			string foo = "";
+			string separator = "";
 
 			foreach (Address a in InnerList) {
-				builder.Append(foo);
+				builder.Append(separator);
 				// Entries after the first are put on a new line that is folded with CRLF and a
 				// tab, which a reader treats as part of the same header.
-				foo = ",\r\n\t";
+				separator = ",\r\n\t";
 				builder.Append(a.ToString(encodeHeader));
 			}
 			return builder.ToString();

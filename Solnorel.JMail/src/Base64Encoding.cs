@@ -45,16 +45,16 @@ namespace Solnorel.JMail {
 				throw new ArgumentNullException("bytes", "bytes is null.");
 			}
 
-			string o = Convert.ToBase64String(bytes);
+			string encoded = Convert.ToBase64String(bytes);
 			StringBuilder builder = new StringBuilder();
-			string foo = "";
+			string separator = "";
 			// The output is split into lines of 76 characters joined by CRLF, with no CRLF after
 			// the last line; 100 encoded characters become lines of 76 and 24.
-			for (int i = 0; (i * 76) < o.Length; i++) {
-				builder.Append(foo);
-				foo = "\r\n";
-				int length = (((i + 1) * 76) > o.Length) ? (o.Length - (i * 76)) : 76;
-				builder.Append(o.Substring(i * 76, length));
+			for (int i = 0; (i * 76) < encoded.Length; i++) {
+				builder.Append(separator);
+				separator = "\r\n";
+				int length = (((i + 1) * 76) > encoded.Length) ? (encoded.Length - (i * 76)) : 76;
+				builder.Append(encoded.Substring(i * 76, length));
 			}
 
 			return Encoding.ASCII.GetBytes(builder.ToString());

@@ -73,13 +73,13 @@ namespace Solnorel.JMail {
 			}
 
 			// Fix up the Content-Type header's boundary.
-			MediaType tbl = entity.Headers.ContentType;
+			MediaType contentType = entity.Headers.ContentType;
 			// A boundary is generated only when the entity has children and none is set yet, so a
 			// caller-chosen boundary is kept as given.
-			if (entity.BodyParts.Count > 0 && (tbl.Boundary == null || tbl.Boundary.Trim().Length == 0)) {
+			if (entity.BodyParts.Count > 0 && (contentType.Boundary == null || contentType.Boundary.Trim().Length == 0)) {
 				// The "n" format gives 32 hex digits with no hyphens, so the boundary is plain
 				// ASCII and cannot be confused with body text.
-				tbl.Boundary = Guid.NewGuid().ToString("n");
+				contentType.Boundary = Guid.NewGuid().ToString("n");
 			}
 
 			// Write headers, BCC headers are private.
@@ -131,10 +131,10 @@ namespace Solnorel.JMail {
 					// Each child is preceded by "--" plus the boundary, and the list is closed
 					// with the same string followed by "--", which is the shape
 					// MimeReader.IsBoundary looks for.
-					WriteString("--" + tbl.Boundary + "\r\n");
+					WriteString("--" + contentType.Boundary + "\r\n");
 					Write(child);
 				}
-				WriteString("--" + tbl.Boundary + "--\r\n");
+				WriteString("--" + contentType.Boundary + "--\r\n");
 			}
 		}
 
