@@ -64,8 +64,7 @@ namespace Solnorel.JMail {
 			AddressList result = new AddressList();
 
 			foreach (string address in SplitAddress(list)) {
-				Address add = Address.Parse(address);
-				result.Add(add);
+				result.Add(Address.Parse(address));
 			}
 			return result;
 		}

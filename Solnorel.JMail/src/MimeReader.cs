@@ -289,7 +289,7 @@ namespace Solnorel.JMail {
 			}
 
 			// Exclude the CRLF
-			return m_charset.GetString(m_data, (int)m_undoPosition, (int)(m_position - m_undoPosition - ((foundCR == true) ? 2 : 1)));
+			return m_charset.GetString(m_data, (int)m_undoPosition, (int)(m_position - m_undoPosition - (foundCR ? 2 : 1)));
 		}
 
 		/// <summary>
